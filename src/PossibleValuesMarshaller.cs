@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Ixvera.Proglibs.Dus;
+using Ixvera.Proglibs.Ipc2;
+using System.Collections.Generic;
+namespace Ixvera.IFace.Csi
+{
+    /// <summary>
+    /// Packs a PossibleValues as its sub-keys list followed by its values list, with no header of
+    /// its own.
+    /// </summary>
+    public static class PossibleValuesMarshaller
+    {
+        /// <summary>
+        /// Total is the sum of both lists' sizes, e.g. an empty SubKeys and empty Values give 4 + 4
+        /// = 8.
+        /// </summary>
+        public static int SizeOf(PossibleValues value)
+        {
+            return 0
+                    + SettingKeysMarshaller.SizeOf(value.SubKeys)
+                    + SettingValuesListMarshaller.SizeOf(value.Values);
+        }
+    
+        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, PossibleValues item, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        {
+            System.Collections.Generic.List<System.String> arg1 = item.SubKeys;
+            // A null SubKeys is treated as a marshalling error rather than sent as an empty list.
+            Dus.Assert(arg1 != null, "Marshalling error: Non-optional element 'item.SubKeys' in struct 'PossibleValues' is null!");
+            SettingKeysMarshaller.Encode(toSend, arg1, ch, brokers);
+    
+            System.Collections.Generic.List<System.Collections.Generic.List<System.String>> arg2 = item.Values;
+            Dus.Assert(arg2 != null, "Marshalling error: Non-optional element 'item.Values' in struct 'PossibleValues' is null!");
+            SettingValuesListMarshaller.Encode(toSend, arg2, ch, brokers);
+        }
+    
+        /// <summary>
+        /// Fields are read in the same order Encode writes them; swapping either side misaligns
+        /// every later read.
+        /// </summary>
+        public static PossibleValues Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        {
+            return new /*customDecode*/ PossibleValues
+            {
+                SubKeys = SettingKeysMarshaller.Decode(data, ch, brokers),
+                Values = SettingValuesListMarshaller.Decode(data, ch, brokers),
+            };
+        }
+    }
+}

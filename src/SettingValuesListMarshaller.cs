@@ -1,0 +1,53 @@
+using System.IO;
+using Ixvera.Proglibs.Dus;
+using Ixvera.Proglibs.Ipc2;
+using System.Collections.Generic;
+namespace Ixvera.IFace.Csi
+{
+    /// <summary>
+    /// Nested lists on the wire: an outer 4-byte count, then each inner list with its own count.
+    /// </summary>
+    public static class SettingValuesListMarshaller
+    {
+        public static int SizeOf(List<List<string>> value)
+        {
+            // Outer count prefix; e.g. two empty inner lists give 4 + 4 + 4 = 12.
+            int size = 4;
+            foreach (var elementValue in value)
+            {
+                size += SettingValuesMarshaller.SizeOf(elementValue);
+            }
+            return size;
+        }
+    
+        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, List<List<string>> /*in*/ settingValuesList, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        {
+            // Must create a copy to make sure the enumerable count does not change
+            var enumList = new List<List<string>>(settingValuesList);
+            int itmCount = enumList.Count;
+            toSend.Write(itmCount);
+            foreach (var itm in enumList)
+            {
+                SettingValuesMarshaller.Encode(toSend, itm, ch, brokers);
+            }
+        }
+    
+        public static List<List<string>> Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        {
+            // A negative outer count is rejected; each inner list checks its own count separately.
+            int itmCount = (int) data.ReadInt32();
+            if (itmCount < 0)
+            {
+                throw new InvalidDataException("Marshalling error: Negative element count for 'settingValuesList'.");
+            }
+            var settingValuesList /*InTarget::customDecode*/ = new List<List<string>>();
+            for(int i=0; i<itmCount; i++)
+            {
+                var itm = SettingValuesMarshaller.Decode(data, ch, brokers);
+                settingValuesList.Add(itm);
+            }
+    
+            return settingValuesList;
+        }
+    }
+}
