@@ -48,14 +48,6 @@ namespace Ixvera.IFace.Csi
     }
 
     /// <summary>
-    /// Interface for accessing the type-specific brokers that you have loaded.
-    /// </summary>
-    public interface IInterfaceBrokers
-    {
-        InterfaceBroker Csi { get; }
-    }
-
-    /// <summary>
     /// Default implementation of the IInterfaceBrokers interface.
     /// </summary>
     public class InterfaceBrokers : IInterfaceBrokers
