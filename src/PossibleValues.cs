@@ -50,11 +50,23 @@ namespace Ixvera.IFace.Csi
             int hc = 0;
             if (SubKeys != null)
             {
-                hc ^= SubKeys.GetHashCode();
+                foreach (string subKey in SubKeys)
+                {
+                    hc = hc * 31 + (subKey == null ? 0 : subKey.GetHashCode());
+                }
             }
             if (Values != null)
             {
-                hc ^= Values.GetHashCode();
+                foreach (List<string> list in Values)
+                {
+                    if (list != null)
+                    {
+                        foreach (string value in list)
+                        {
+                            hc = hc * 31 + (value == null ? 0 : value.GetHashCode());
+                        }
+                    }
+                }
             }
             return hc;
         }

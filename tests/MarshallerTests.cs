@@ -40,6 +40,7 @@ namespace Ixvera.IFace.Csi.Tests
             Assert.False(new SettingItem { Key = "k", Value = "v" } == new SettingItem { Key = "k", Value = null });
             var values = new PossibleValues { SubKeys = { "k" }, Values = { new List<string> { "a", "b" }, new List<string>() } };
             Assert.True(values == new PossibleValues(values));
+            Assert.Contains(new PossibleValues(values), new HashSet<PossibleValues> { values });
             var other = new PossibleValues(values);
             other.Values[0][1] = "c";
             Assert.False(values == other);
