@@ -22,7 +22,7 @@ namespace Ixvera.IFace.Csi
                     + SettingValuesListMarshaller.SizeOf(value.Values);
         }
     
-        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, PossibleValues item, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        public static void Encode(BinaryWriter toSend, PossibleValues item, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             System.Collections.Generic.List<System.String> arg1 = item.SubKeys;
             // A null SubKeys is treated as a marshalling error rather than sent as an empty list.
@@ -38,9 +38,9 @@ namespace Ixvera.IFace.Csi
         /// Fields are read in the same order Encode writes them; swapping either side misaligns
         /// every later read.
         /// </summary>
-        public static PossibleValues Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        public static PossibleValues Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
-            return new /*customDecode*/ PossibleValues
+            return new PossibleValues
             {
                 SubKeys = SettingKeysMarshaller.Decode(data, ch, brokers),
                 Values = SettingValuesListMarshaller.Decode(data, ch, brokers),

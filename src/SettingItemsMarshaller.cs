@@ -20,7 +20,7 @@ namespace Ixvera.IFace.Csi
             return size;
         }
     
-        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, List<SettingItem> /*in*/ settingItems, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        public static void Encode(BinaryWriter toSend, List<SettingItem> settingItems, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // Must create a copy to make sure the enumerable count does not change
             var enumList = new List<SettingItem>(settingItems);
@@ -32,7 +32,7 @@ namespace Ixvera.IFace.Csi
             }
         }
     
-        public static List<SettingItem> Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        public static List<SettingItem> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // A negative count is rejected; zero yields an empty list, never null.
             int itmCount = (int) data.ReadInt32();
@@ -40,7 +40,7 @@ namespace Ixvera.IFace.Csi
             {
                 throw new InvalidDataException("Marshalling error: Negative element count for 'settingItems'.");
             }
-            var settingItems /*InTarget::customDecode*/ = new List<SettingItem>();
+            var settingItems = new List<SettingItem>();
             // Items are appended one by one, so a truncated stream fails partway with no partial
             // result returned.
             for(int i=0; i<itmCount; i++)

@@ -20,7 +20,7 @@ namespace Ixvera.IFace.Csi
             return size;
         }
     
-        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, List<List<string>> /*in*/ settingValuesList, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        public static void Encode(BinaryWriter toSend, List<List<string>> settingValuesList, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // Must create a copy to make sure the enumerable count does not change
             var enumList = new List<List<string>>(settingValuesList);
@@ -32,7 +32,7 @@ namespace Ixvera.IFace.Csi
             }
         }
     
-        public static List<List<string>> Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        public static List<List<string>> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // A negative outer count is rejected; each inner list checks its own count separately.
             int itmCount = (int) data.ReadInt32();
@@ -40,7 +40,7 @@ namespace Ixvera.IFace.Csi
             {
                 throw new InvalidDataException("Marshalling error: Negative element count for 'settingValuesList'.");
             }
-            var settingValuesList /*InTarget::customDecode*/ = new List<List<string>>();
+            var settingValuesList = new List<List<string>>();
             for(int i=0; i<itmCount; i++)
             {
                 var itm = SettingValuesMarshaller.Decode(data, ch, brokers);

@@ -20,7 +20,7 @@ namespace Ixvera.IFace.Csi
             return size;
         }
     
-        public static void Encode(BinaryWriter /*OutTarget::customEncode*/ toSend, List<string> /*in*/ settingValues, ConnectionHandler /*in*/ ch, IInterfaceBrokers brokers)
+        public static void Encode(BinaryWriter toSend, List<string> settingValues, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // Must create a copy to make sure the enumerable count does not change
             var enumList = new List<string>(settingValues);
@@ -32,7 +32,7 @@ namespace Ixvera.IFace.Csi
             }
         }
     
-        public static List<string> Decode(BinaryReader /*InTarget::customDecode*/ data, ConnectionHandler /*in*/ ch, IInterfaceBrokers /*InTarget::InterfaceBrokersClassName*/ brokers)
+        public static List<string> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // A negative count is rejected; zero yields an empty list rather than null.
             int itmCount = (int) data.ReadInt32();
@@ -40,7 +40,7 @@ namespace Ixvera.IFace.Csi
             {
                 throw new InvalidDataException("Marshalling error: Negative element count for 'settingValues'.");
             }
-            var settingValues /*InTarget::customDecode*/ = new List<string>();
+            var settingValues = new List<string>();
             for(int i=0; i<itmCount; i++)
             {
                 var itm = StringMarshaller.Decode(data, ch);
