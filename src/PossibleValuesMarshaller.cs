@@ -24,14 +24,12 @@ namespace Ixvera.IFace.Csi
     
         public static void Encode(BinaryWriter toSend, PossibleValues item, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
-            System.Collections.Generic.List<System.String> arg1 = item.SubKeys;
             // A null SubKeys is treated as a marshalling error rather than sent as an empty list.
-            Dus.Assert(arg1 != null, "Marshalling error: Non-optional element 'item.SubKeys' in struct 'PossibleValues' is null!");
-            SettingKeysMarshaller.Encode(toSend, arg1, ch, brokers);
+            Dus.Assert(item.SubKeys != null, "Marshalling error: Non-optional element 'item.SubKeys' in struct 'PossibleValues' is null!");
+            SettingKeysMarshaller.Encode(toSend, item.SubKeys, ch, brokers);
     
-            System.Collections.Generic.List<System.Collections.Generic.List<System.String>> arg2 = item.Values;
-            Dus.Assert(arg2 != null, "Marshalling error: Non-optional element 'item.Values' in struct 'PossibleValues' is null!");
-            SettingValuesListMarshaller.Encode(toSend, arg2, ch, brokers);
+            Dus.Assert(item.Values != null, "Marshalling error: Non-optional element 'item.Values' in struct 'PossibleValues' is null!");
+            SettingValuesListMarshaller.Encode(toSend, item.Values, ch, brokers);
         }
     
         /// <summary>

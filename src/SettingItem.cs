@@ -75,7 +75,7 @@ namespace Ixvera.IFace.Csi
             if (Key != null)
             {
                 sb.Append("; key=");
-                sb.Append(Key.ToString());
+                sb.Append(Key);
             }
             else
             {
@@ -84,7 +84,7 @@ namespace Ixvera.IFace.Csi
             if (Value != null)
             {
                 sb.Append("; value=");
-                sb.Append(Value.ToString());
+                sb.Append(Value);
             }
             else
             {

@@ -35,7 +35,7 @@ namespace Ixvera.IFace.Csi
         public static List<SettingItem> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // A negative count is rejected; zero yields an empty list, never null.
-            int itmCount = (int) data.ReadInt32();
+            int itmCount = data.ReadInt32();
             if (itmCount < 0)
             {
                 throw new InvalidDataException("Marshalling error: Negative element count for 'settingItems'.");

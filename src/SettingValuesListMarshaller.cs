@@ -35,7 +35,7 @@ namespace Ixvera.IFace.Csi
         public static List<List<string>> Decode(BinaryReader data, ConnectionHandler ch, IInterfaceBrokers brokers)
         {
             // A negative outer count is rejected; each inner list checks its own count separately.
-            int itmCount = (int) data.ReadInt32();
+            int itmCount = data.ReadInt32();
             if (itmCount < 0)
             {
                 throw new InvalidDataException("Marshalling error: Negative element count for 'settingValuesList'.");
