@@ -12,7 +12,7 @@ namespace Ixvera.IFace.Csi
         public static int SizeOf(List<SettingItem> value)
         {
             // Four bytes for the count prefix; an empty list therefore sizes to 4.
-            int size = 4;
+            int size = sizeof(int);
             foreach (var elementValue in value)
             {
                 size += SettingItemMarshaller.SizeOf(elementValue);

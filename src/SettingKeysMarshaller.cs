@@ -12,7 +12,7 @@ namespace Ixvera.IFace.Csi
         public static int SizeOf(List<string> value)
         {
             // Four bytes for the count prefix, e.g. two keys give 4 plus both string sizes.
-            int size = 4;
+            int size = sizeof(int);
             foreach (var elementValue in value)
             {
                 size += StringMarshaller.SizeOf(elementValue);

@@ -12,7 +12,7 @@ namespace Ixvera.IFace.Csi
         public static int SizeOf(List<List<string>> value)
         {
             // Outer count prefix; e.g. two empty inner lists give 4 + 4 + 4 = 12.
-            int size = 4;
+            int size = sizeof(int);
             foreach (var elementValue in value)
             {
                 size += SettingValuesMarshaller.SizeOf(elementValue);
