@@ -77,9 +77,7 @@ namespace Ixvera.IFace.Csi
 
                     Instance.SetSetting(a_items);
 
-                    int returnValSize = 0;
-
-                    returnBuffer = ch.Allocate(returnValSize);
+                    returnBuffer = ch.Allocate(0);
                 }
                 break;
             case FunctionID.SETTINGS_GET_POSSIBLE_VALUES:
