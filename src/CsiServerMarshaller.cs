@@ -35,8 +35,8 @@ namespace Ixvera.IFace.Csi
         {
             if (!ch.IsServer)
             {
-                var proxyStub = csiServer as Ixvera.Proglibs.Ipc2.IProxy;
-                toSend.Write(proxyStub.StubId);
+                var proxy = csiServer as Ixvera.Proglibs.Ipc2.IProxy;
+                toSend.Write(proxy.StubId);
             }
             else
             {

@@ -35,8 +35,8 @@ namespace Ixvera.IFace.Csi
         {
             if (!ch.IsServer)
             {
-                var proxyStub = settings as Ixvera.Proglibs.Ipc2.IProxy;
-                toSend.Write(proxyStub.StubId);
+                var proxy = settings as Ixvera.Proglibs.Ipc2.IProxy;
+                toSend.Write(proxy.StubId);
             }
             else
             {
