@@ -1,7 +1,3 @@
-using Ixvera.Proglibs.Dus;
-using Ixvera.Proglibs.Ipc2;
-using Ixvera.IFace.Csi;
-
 namespace Ixvera.IFace.Csi
 {
     /// <summary>

@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using Ixvera.Proglibs.Dus;
 using Ixvera.Proglibs.Ipc2;
-using System.Collections.Generic;
 namespace Ixvera.IFace.Csi
 {
     /// <summary>

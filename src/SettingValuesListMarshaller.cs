@@ -1,5 +1,4 @@
 using System.IO;
-using Ixvera.Proglibs.Dus;
 using Ixvera.Proglibs.Ipc2;
 using System.Collections.Generic;
 namespace Ixvera.IFace.Csi
